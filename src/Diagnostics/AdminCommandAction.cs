@@ -40,6 +40,11 @@ namespace Belmeto.Diagnostics
 
 
         /// <summary>
+        /// The delegate, when built from one.
+        /// </summary>
+        internal Action Action => _action;
+
+        /// <summary>
         /// Null when built from a command string.
         /// </summary>
         public MethodInfo GetMethodInfo()

@@ -164,6 +164,8 @@ namespace Belmeto.Diagnostics {
 
           if (mci != null) {
             this.ExecCommandWithPrompt(mci);
+          } else if (scmd.Action != null) {
+            this.ExecCommandWithPrompt(scmd.Action);
           } else {
             // Falls back to invoking the method directly when it is not a listed command, for
             // example a method with no attribute.

@@ -134,8 +134,12 @@ namespace Belmeto.Diagnostics {
       this._quit = adminConsole.Quit;
       this.AdminConsole = adminConsole;
 
-      // Ctrl+C only sets Quit and does not cancel the default handling.
-      Console.CancelKeyPress += (sender, args) => this._quit.Set();
+      // Ctrl+C sets Quit and cancels the default handling, which would end the process before
+      // Run could call Terminated.
+      Console.CancelKeyPress += (sender, args) => {
+        args.Cancel = true;
+        this._quit.Set();
+      };
     }
 
     public AdminConsoleBase AdminConsole { get; }

@@ -1,4 +1,3 @@
-using Belmeto.Terminal.Format;
 using System;
 
 namespace Belmeto.Terminal
