@@ -39,12 +39,8 @@ namespace Belmeto.Terminal
 
         private void Dispose(bool disposing)
         {
+            // The original writers are handed back, so they stay open.
             ReleaseUnmanagedResources();
-            if (disposing)
-            {
-                OriginalError?.Dispose();
-                OriginalOut?.Dispose();
-            }
         }
 
         private void ReleaseUnmanagedResources()
