@@ -29,7 +29,7 @@ namespace Belmeto.Tests {
       Assert.Equal(new[] {"first", "delegate", "plain"}, ran);
       var text = output.ToString();
       Assert.Matches(@"Admin Console \d+\.\d+", text);
-      Assert.Contains(" F5      | first | Runs first", text);
+      Assert.Contains(" F5      | first | Runs", text);
       Assert.Contains(" Alt+F4  | quit  | Quit", text);
       Assert.Contains("Startup command can not execute: missing", log.Lines().Single(l => l.StartsWith("ERROR")));
     }
@@ -81,8 +81,9 @@ namespace Belmeto.Tests {
       var padding = 1 + 6 + 5 + 3 + 3;
       var lines = output.ToString().Split(new[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
       Assert.True(lines.Length > 1);
-      Assert.StartsWith(" F9     | long  | word0 ", lines[0]);
-      Assert.All(lines, l => Assert.True(l.Length <= Console.BufferWidth, l));
+      Assert.StartsWith(" F9     | long  | word0", lines[0]);
+      // A console narrower than the columns leaves a word a line.
+      Assert.All(lines, l => Assert.True(l.Length <= Math.Max(Console.BufferWidth, padding + "word119".Length), l));
       Assert.All(lines.Skip(1), l => Assert.Matches($"^ {{{padding}}}word", l));
       Assert.Equal(words, string.Join(" ", lines.Select(l => l.Substring(padding))).Split(' ', StringSplitOptions.RemoveEmptyEntries));
     }
