@@ -18,11 +18,9 @@ namespace Belmeto.Diagnostics {
     /// </summary>
     public WaitHandle StopEvent {
       get {
-        lock (this._stopEvent) {
-          if (this.StopOnAvailable && !this._watching) {
-            this._watching = true;
-            new Thread(this.Watch) { IsBackground = true }.Start();
-          }
+        if (this.StopOnAvailable && !this._watching) {
+          this._watching = true;
+          new Thread(this.Watch) { IsBackground = true }.Start();
         }
 
         return this._stopEvent;
