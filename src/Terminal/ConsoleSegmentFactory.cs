@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Belmeto.Terminal;
 
 namespace Belmeto.Terminal
 {
@@ -19,9 +18,9 @@ namespace Belmeto.Terminal
         /// <summary>
         /// Lazy: the inner sequences are only read when the result is enumerated.
         /// </summary>
-        public static IEnumerable<ISegment> Concat(params IEnumerable<ISegment>[] entresArray)
+        public static IEnumerable<ISegment> Concat(params IEnumerable<ISegment>[] entriesArray)
         {
-            foreach (var entries in entresArray)
+            foreach (var entries in entriesArray)
                 foreach (var entry in entries)
                     yield return entry;
         }

@@ -62,10 +62,6 @@ namespace Belmeto.Terminal
         public static ConsoleColor ConvertToClosesConsoleColor(byte r, byte g, byte b)
         {
             var best = ConsoleColor.Black;
-            var rr = (double) r;
-            var gg = (double) g;
-            var bb = (double) b;
-
             var mindist = double.MaxValue;
 
             foreach (ConsoleColor cc in Enum.GetValues(typeof(ConsoleColor)))
@@ -73,7 +69,7 @@ namespace Belmeto.Terminal
                 var name = Enum.GetName(typeof(ConsoleColor), cc);
                 // System.Drawing has no DarkYellow name, so Orange is used, matching the table.
                 var c = Color.FromName(name == "DarkYellow" ? "Orange" : name);
-                var t = Math.Pow(c.R - rr, 2.0) + Math.Pow(c.G - gg, 2.0) + Math.Pow(c.B - bb, 2.0);
+                var t = Math.Pow(c.R - r, 2.0) + Math.Pow(c.G - g, 2.0) + Math.Pow(c.B - b, 2.0);
                 // Squared integer differences are zero only on an exact match, which ends the
                 // search early.
                 if (Math.Abs(t) < double.Epsilon)
