@@ -32,7 +32,7 @@ namespace Belmeto.Diagnostics {
     public void DisplayCommandPrompt() {
       lock (CommonLockers.Console) {
         using (new ColoredConsole(ConsoleColor.Gray)) {
-          Console.Write($"{DateTime.Now.ToString("T")}");
+          Console.Write(DateTime.Now.ToString("T"));
         }
 
         using (new ColoredConsole(ConsoleColor.Cyan)) {
@@ -44,7 +44,7 @@ namespace Belmeto.Diagnostics {
     public void DisplayShortcutPrompt() {
       lock (CommonLockers.Console) {
         using (new ColoredConsole(ConsoleColor.Gray)) {
-          Console.Write($"{DateTime.Now.ToString("T")}");
+          Console.Write(DateTime.Now.ToString("T"));
         }
 
         using (new ColoredConsole(ConsoleColor.Green)) {
@@ -149,7 +149,6 @@ namespace Belmeto.Diagnostics {
     /// Quit. result holds the starting text when called.
     /// </summary>
     public bool TryReadLine(ref string result) {
-      var display = this._display;
       var buffer = new StringBuilder();
 
       // A lone backspace as the first key counts as nothing typed.
@@ -174,7 +173,7 @@ namespace Belmeto.Diagnostics {
 
         if (signal == 0) {
           // Clear current command
-          display.ClearLine();
+          this._display.ClearLine();
           result = string.Empty;
 
           return false;
@@ -217,8 +216,8 @@ namespace Belmeto.Diagnostics {
                  * If the screen changes, clear the line, redraw the original data prompt.
                  */
 
-                display.ClearLine();
-                display.DisplayCommandPrompt();
+                this._display.ClearLine();
+                this._display.DisplayCommandPrompt();
                 Console.Write(buffer);
               } else {
                 Console.Write("\b \b");
@@ -237,8 +236,8 @@ namespace Belmeto.Diagnostics {
                  * If the screen changes, clear the line, redraw the original data prompt.
                  */
 
-                display.ClearLine();
-                display.DisplayCommandPrompt();
+                this._display.ClearLine();
+                this._display.DisplayCommandPrompt();
                 Console.Write(buffer);
               } else {
                 Console.Write(cki.KeyChar);
@@ -255,10 +254,7 @@ namespace Belmeto.Diagnostics {
     /// </summary>
     internal void ReadShortcut() {
       while (true) {
-        AdminConsoleDisplayHelper display;
-
         lock (CommonLockers.Console) {
-          display = this._display;
           this._display.ClearLine();
           this._display.DisplayShortcutPrompt();
         }
@@ -272,7 +268,7 @@ namespace Belmeto.Diagnostics {
         var signal = WaitHandle.WaitAny(new WaitHandle[] {this._quit, keyboard.StopEvent});
 
         if (signal == 0) {
-          display.WriteLineCommand(top, left, "quit");
+          this._display.WriteLineCommand(top, left, "quit");
           break;
         }
 
@@ -291,12 +287,11 @@ namespace Belmeto.Diagnostics {
             var command =
               this.AdminConsole.Commands.
                    Where(mi => mi.Options.Shortcut?.Equals(keyInfo) ?? false).
-                   ToArray().
                    FirstOrDefault();
 
             if (command != null) {
-              display.WriteCommand(top, left, command.Options.Command);
-              display.WriteLineKey($"  [{key}]", ConsoleColor.Green);
+              this._display.WriteCommand(top, left, command.Options.Command);
+              this._display.WriteLineKey($"  [{key}]", ConsoleColor.Green);
 
               // An exception from the command leaves this method and is logged by the loop in Run,
               // which then calls it again.
@@ -319,7 +314,7 @@ namespace Belmeto.Diagnostics {
               }
 
               // The key that started typing becomes the first character of the command line.
-              this.ReadCommand($"{string.Empty}{keyInfo.KeyChar}");
+              this.ReadCommand(keyInfo.KeyChar.ToString());
 
               if (this._quit.WaitOne(0)) {
                 break;
@@ -331,10 +326,10 @@ namespace Belmeto.Diagnostics {
                 continue;
               }
 
-              display.WriteLineKey(top,
-                                   left,
-                                   $"[{key}]",
-                                   ConsoleColor.Magenta);
+              this._display.WriteLineKey(top,
+                                         left,
+                                         $"[{key}]",
+                                         ConsoleColor.Magenta);
             }
           }
         }
@@ -357,10 +352,7 @@ namespace Belmeto.Diagnostics {
     /// A command name is matched ignoring case; an empty or unknown name prints "Unknown command".
     /// </summary>
     private void ReadCommand(string initialData) {
-      AdminConsoleDisplayHelper display;
-
       lock (CommonLockers.Console) {
-        display = this._display;
         this._display.ClearLine();
         this._display.DisplayShortcutPrompt();
       }
@@ -368,7 +360,7 @@ namespace Belmeto.Diagnostics {
       var commandStr = initialData;
 
       if (!this.TryReadLine(ref commandStr)) {
-        display.ClearLine();
+        this._display.ClearLine();
 
         return;
       }
@@ -380,7 +372,7 @@ namespace Belmeto.Diagnostics {
       var top = Console.CursorTop;
       var left = Console.CursorLeft;
 
-      display.WriteLineCommand(top, left, commandStr);
+      this._display.WriteLineCommand(top, left, commandStr);
 
       var command =
         this.AdminConsole.Commands.
@@ -388,13 +380,12 @@ namespace Belmeto.Diagnostics {
                                                     StringComparison.
                                                       CurrentCultureIgnoreCase)
                          ?? false).
-             ToArray().
              FirstOrDefault();
 
       if (command != null) {
         this.AdminConsole.ExecCommand(command);
       } else {
-        display.WriteLine(ConsoleColor.Gray, "Unknown command");
+        this._display.WriteLine(ConsoleColor.Gray, "Unknown command");
       }
     }
   }
