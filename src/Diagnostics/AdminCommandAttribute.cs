@@ -131,8 +131,8 @@ namespace Belmeto.Diagnostics
             var bufferWidth = Console.BufferWidth;
             // Width of " " + shortcut column + " | " + command column + " | ". Example:
             // 1+36+20+3+3 = 63, so a 120-wide buffer leaves 57 for the description.
-            var descriptionColumPadding = 1 + maxKeyLength + maxCommandLength + 3 + 3;
-            var maxDescriptionLength = bufferWidth - descriptionColumPadding;
+            var descriptionColumnPadding = 1 + maxKeyLength + maxCommandLength + 3 + 3;
+            var maxDescriptionLength = bufferWidth - descriptionColumnPadding;
             // Expects WordWrap to break lines with "\r\n". Blank lines are dropped.
             var descriptionLines = Belmeto.Text.TextUtilities.WordWrap(Description, maxDescriptionLength).Split(new[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
             var description = string.Empty;
@@ -142,7 +142,7 @@ namespace Belmeto.Diagnostics
                 // Continuation lines are indented by the full padding so they align under the
                 // description column.
                 if (description.Length > 0)
-                    description += string.Empty.PadLeft(descriptionColumPadding);
+                    description += string.Empty.PadLeft(descriptionColumnPadding);
                 description += line + "\r\n";
             }
             // Drops the trailing "\r\n", because WriteLine adds the final break.
@@ -153,7 +153,7 @@ namespace Belmeto.Diagnostics
             ColoredConsole.Write(ConsoleColor.Gray, " | ");
             ColoredConsole.Write(ConsoleColor.Yellow, string.Format(string.Format("{{0,-{0}}}", maxCommandLength), Command));
             ColoredConsole.Write(ConsoleColor.Gray, " | ");
-            ColoredConsole.WriteLine(ConsoleColor.Yellow, $"{description}");
+            ColoredConsole.WriteLine(ConsoleColor.Yellow, description);
         }
     }
 }

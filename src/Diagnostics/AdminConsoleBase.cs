@@ -54,7 +54,7 @@ namespace Belmeto.Diagnostics {
       }
 
       // Short pause before Terminated so the last console writes can finish.
-      System.Threading.Thread.Sleep(200);
+      Thread.Sleep(200);
       this.Terminated();
     }
 
@@ -114,9 +114,9 @@ namespace Belmeto.Diagnostics {
       // list is never empty unless both are disabled.
       var maxShortcutWidth =
         this.Commands.Max(
-                          mi => mi.Options.Shortcut?.ToString().Length ?? 0);
+                          c => c.Options.Shortcut?.ToString().Length ?? 0);
       var maxCommandWidth =
-        this.Commands.Max(mi => mi.Options.Command?.Length ?? 0);
+        this.Commands.Max(c => c.Options.Command?.Length ?? 0);
 
       foreach (var command in this.Commands) {
         command.Options.DisplayHelp(maxShortcutWidth, maxCommandWidth);
@@ -153,27 +153,27 @@ namespace Belmeto.Diagnostics {
     /// </summary>
     private void AutoRun() {
       try {
-        foreach (var scmd in this.StartupCommands) {
-          if (scmd == null) {
+        foreach (var startupCommand in this.StartupCommands) {
+          if (startupCommand == null) {
             continue;
           }
 
-          var mci =
+          var command =
             this.Commands.
-                 FirstOrDefault(c => scmd.IsEqual(c));
+                 FirstOrDefault(c => startupCommand.IsEqual(c));
 
-          if (mci != null) {
-            this.ExecCommandWithPrompt(mci);
-          } else if (scmd.Action != null) {
-            this.ExecCommandWithPrompt(scmd.Action);
+          if (command != null) {
+            this.ExecCommandWithPrompt(command);
+          } else if (startupCommand.Action != null) {
+            this.ExecCommandWithPrompt(startupCommand.Action);
           } else {
             // Falls back to invoking the method directly when it is not a listed command, for
             // example a method with no attribute.
-            var mi = scmd.GetMethodInfo();
+            var mi = startupCommand.GetMethodInfo();
 
             if (mi == null) {
               AdminConsoleBase.Log.
-                Error("Startup command can not execute: " + scmd);
+                Error("Startup command can not execute: " + startupCommand);
             } else {
               this.ExecCommandWithPrompt(mi);
             }

@@ -286,7 +286,7 @@ namespace Belmeto.Diagnostics {
           } else {
             var command =
               this.AdminConsole.Commands.
-                   Where(mi => mi.Options.Shortcut?.Equals(keyInfo) ?? false).
+                   Where(c => c.Options.Shortcut?.Equals(keyInfo) ?? false).
                    FirstOrDefault();
 
             if (command != null) {
@@ -376,10 +376,10 @@ namespace Belmeto.Diagnostics {
 
       var command =
         this.AdminConsole.Commands.
-             Where(mi => mi.Options.Command?.Equals(commandStr,
-                                                    StringComparison.
-                                                      CurrentCultureIgnoreCase)
-                         ?? false).
+             Where(c => c.Options.Command?.Equals(commandStr,
+                                                  StringComparison.
+                                                    CurrentCultureIgnoreCase)
+                        ?? false).
              FirstOrDefault();
 
       if (command != null) {
