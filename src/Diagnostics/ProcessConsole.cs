@@ -1,9 +1,6 @@
 namespace Belmeto.Diagnostics {
   using System;
-  using System.Diagnostics;
   using System.Runtime.InteropServices;
-
-  using Belmeto;
 
   /// <summary>
   /// Gets a console for the process; _hasConsole records whether FreeConsole should run on release.
